@@ -212,9 +212,9 @@ namespace mshtml
 			{
 				node.SetAttributeValue( "checked", "checked" );
 			}
-			else if( ( type == "submit" || type == "image" ) && form != null )
+			else if( type == "submit" || type == "image" )
 			{
-				form.submit();
+				form?.submit();
 			}
 		}
 	}
