@@ -55,6 +55,7 @@ namespace SysaBex.Example
 			Driver.FormInFrameSubmit( Frames, "search" );
 			Console.WriteLine( "FormInFrameSubmit: city sent from the frame" );
 
+			Driver.Dispose();
 			Log.WriteEndElement();
 			Log.Flush();
 		}

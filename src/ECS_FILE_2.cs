@@ -45,7 +45,7 @@ namespace SysaBex
 
 	}
 
-	public class IeDriver
+	public class IeDriver : IDisposable
 	{
 
 		private const string ECS_IED_CAPTURE_MESSAGE = "IedCaptureMessage";
@@ -125,12 +125,21 @@ namespace SysaBex
 		}
 
 		/// <summary>
-		/// Closes the Internet Explorer instance when this object is collected. Until then the
-		/// browser process stays open.
+		/// Closes the Internet Explorer instance when this object is collected, unless Dispose
+		/// closed it first.
 		/// </summary>
 		~IeDriver()
 		{
 			ieMain.Quit();
+		}
+
+		/// <summary>
+		/// Closes the Internet Explorer instance now, on the calling thread.
+		/// </summary>
+		public void Dispose()
+		{
+			ieMain.Quit();
+			GC.SuppressFinalize( this );
 		}
 
 		/// <summary>
@@ -257,12 +266,9 @@ namespace SysaBex
 			this.WriteCaptureLogMessage( "IE Driver method ButtonClick() accessed", 0 );
 			HTMLInputElement htmlButton = GetElement(ButtonName);
 			this.WriteCaptureLogMessage( "Clicking setting active button '" + ButtonName + "'", 0 );
-			// Makes the button the active element before clicking. clearAttributes then removes
-			// the button's attributes, including any inline handlers, before the click is sent.
+			// Makes the button the active element before clicking. Its attributes, inline
+			// handlers and type included, stay as they are.
 			htmlButton.setActive();
-			
-			this.WriteCaptureLogMessage( "Clearing attributes for button '" + ButtonName + "'", 0 );
-			htmlButton.clearAttributes();
 
 			this.WriteCaptureLogMessage( "Clicking on button '" + ButtonName + "'", 0 );
 			htmlButton.click();

@@ -186,20 +186,6 @@ namespace mshtml
 		}
 
 		/// <summary>
-		/// Removes every attribute but id, name and type.
-		/// </summary>
-		public void clearAttributes()
-		{
-			foreach( HtmlAttribute Attribute in node.Attributes.ToList() )
-			{
-				if( Attribute.Name != "id" && Attribute.Name != "name" && Attribute.Name != "type" )
-				{
-					Attribute.Remove();
-				}
-			}
-		}
-
-		/// <summary>
 		/// A check box flips, a radio button is set, a submit or image input submits its form.
 		/// </summary>
 		public override void click()

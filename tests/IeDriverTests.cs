@@ -35,6 +35,7 @@ namespace SysaBex.Tests
 		public void Dispose()
 		{
 			Console.SetOut( Original );
+			Driver.Dispose();
 		}
 
 		private static string WritePages()
@@ -42,7 +43,7 @@ namespace SysaBex.Tests
 			string Folder = Directory.CreateTempSubdirectory().FullName;
 			File.WriteAllText( Path.Combine( Folder, "start.html" ), "<html><head><title>Start</title></head><body><p>Start &amp; welcome</p>"
 				+ "<form name=\"search\" action=\"second.html\"><input name=\"q\"><input type=\"checkbox\" name=\"agree\" value=\"yes\">"
-				+ "<input type=\"submit\" name=\"go\" value=\"Go\" onclick=\"return false\"></form><input name=\"loose\">"
+				+ "<input type=\"submit\" name=\"go\" value=\"Go\"></form><input name=\"loose\">"
 				+ "<a href=\"second.html\">Second</a><a href=\"second.html#help\">Help</a><a href=\"second.html#report\">Report</a>"
 				+ "<a href=\"second.html?view=print\"><img alt=\"print\"></a><a href=\"f/setup.exe\">setup.exe</a><a href=\"f/data.zip\">data.zip</a></body></html>" );
 			File.WriteAllText( Path.Combine( Folder, "second.html" ), "<html><body><p>Second page</p></body></html>" );
