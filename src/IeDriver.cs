@@ -199,7 +199,6 @@ namespace SysaBex
 		public void EditboxSet( string EditboxName, string Value )
 		{
 			this.WriteCaptureLogMessage( "IE Driver method EditboxSet() accessed", 0 );
-			HTMLDocument doc = (mshtml.HTMLDocument) ieMain.Document;
 			HTMLInputElement htmlButton = GetElement(EditboxName);
 			
 			this.WriteCaptureLogMessage( "Setting focus on edit box '" + EditboxName + "'", 0 );
