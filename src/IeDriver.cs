@@ -199,13 +199,13 @@ namespace SysaBex
 		public void EditboxSet( string EditboxName, string Value )
 		{
 			this.WriteCaptureLogMessage( "IE Driver method EditboxSet() accessed", 0 );
-			HTMLInputElement htmlButton = GetElement(EditboxName);
+			HTMLInputElement htmlEditbox = GetElement(EditboxName);
 			
 			this.WriteCaptureLogMessage( "Setting focus on edit box '" + EditboxName + "'", 0 );
-			htmlButton.focus();
+			htmlEditbox.focus();
 
 			this.WriteCaptureLogMessage( "Setting value '" + Value + "' on edit box '" + EditboxName + "'", 0 );
-			htmlButton.value = Value;
+			htmlEditbox.value = Value;
 			
 			this.WriteCaptureLogMessage( "IE Driver method EditboxSet() complete", 0 );
 		}
@@ -250,8 +250,8 @@ namespace SysaBex
 		/// <param name="EditboxName"></param>
 		public void EditboxClick( string EditboxName)
 		{
-			HTMLInputElement htmlButton = GetElement(EditboxName);
-			htmlButton.click();
+			HTMLInputElement htmlEditbox = GetElement(EditboxName);
+			htmlEditbox.click();
 		}
 
 		/// <summary>
@@ -300,12 +300,12 @@ namespace SysaBex
 				// upper case.
 				if(item.tagName.Equals("A"))
 				{
-					string LinkText = item.outerHTML;
-					Console.WriteLine( "Have string outer " + LinkText + "Link Name " + LinkName);
+					string LinkTag = item.outerHTML;
+					Console.WriteLine( "Have string outer " + LinkTag + "Link Name " + LinkName);
 					// The match must start after position 0. outerHTML begins with "<a", so any
 					// name found inside the tag or its text counts. The search is case-sensitive
 					// here, unlike ClickIconButtonLink.
-					if( LinkText.IndexOf( LinkName ) > 0 )
+					if( LinkTag.IndexOf( LinkName ) > 0 )
 					{
 						this.WriteCaptureLogMessage( "Link found, clicking link '" + LinkName + "'", 0 );
 						// Fixed pauses give the page time to settle before the click and after
@@ -423,11 +423,11 @@ namespace SysaBex
 				IHTMLElement item = (IHTMLElement) myEnumerator.Current; 
 				if(item.tagName.Equals("INPUT"))
 				{
-					string LinkText = item.outerHTML;
+					string CheckboxTag = item.outerHTML;
 					// Matches any INPUT element whose markup contains CheckName past position 0,
 					// so a longer name with the same prefix can be clicked instead. Clicking
 					// toggles the box rather than setting it checked.
-					if( LinkText.IndexOf( CheckName ) > 0 )
+					if( CheckboxTag.IndexOf( CheckName ) > 0 )
 					{
 						this.WriteCaptureLogMessage( "Check box found, clicking check box '" + CheckName + "'", 0 );
 						item.click(); 
@@ -496,7 +496,7 @@ namespace SysaBex
 				IHTMLElement item = (IHTMLElement) myEnumerator.Current; 
 				if(item.tagName.Equals("A"))
 				{
-					string LinkText = item.outerHTML;
+					string LinkTag = item.outerHTML;
 					foreach( string FileType in FileTypes)
 					{
 						// Null entries in FileTypes are skipped, so the caller can pass a partly
@@ -506,7 +506,7 @@ namespace SysaBex
 							// A single link can match several entries of FileTypes, and each match
 							// adds its own entry. For example, a link containing both ".ZIP" and
 							// ".EXE", with both types listed, fills two slots with the same name.
-							if( LinkText.ToUpper().IndexOf( FileType.ToUpper() ) > 0 )
+							if( LinkTag.ToUpper().IndexOf( FileType.ToUpper() ) > 0 )
 							{
 								this.WriteCaptureLogMessage( "Found file name '" + item.innerText + "'", 0 );
 								// FileNames must be allocated by the caller with room for every
